@@ -1,0 +1,5 @@
+namespace CyvaRia {
+    public interface IConnParam {
+        string ConnectionString { get; }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using CyvaRia;
+using Newtonsoft.Json;
+
+namespace WeatherInfo
+{
+    public static class UpgradeHistory
+    {
+        /// <summary>
+        /// Converts a name-based history file into an id-based one at the same path. Errors are
+        /// only logged.
+        /// </summary>
+        public static void TryUpgradeToV4(string path)
+        {
+            try
+            {
+                if (!File.Exists(path)) return;
+                var history = History<string>.Load(path);
+                // An empty old history is simply deleted.
+                if (history.Size == 0)
+                {
+                    File.Delete(path);
+                    return;
+                }
+
+                var newHistory = new History<long>(history.MaxSize);
+                using (var locations = new LocationsEntities())
+                {
+                    // Entries are replayed oldest first to keep their order. Names that cannot be
+                    // split or matched are dropped.
+                    foreach (var item in history.Items.OrderBy(x => x.date))
+                    {
+                        var city = WeatherStation.SplitGeoName(item.val);
+                        if (city == null) continue;
+                        var redCity = city.Item2.ReduceText();
+                        // If several cities share a reduced name in one country, the first found
+                        // is taken.
+                        var city0 = locations.Cities.FirstOrDefault(x => x.ReducedName == redCity && x.Country.Name == city.Item1);
+                        if (city0 == null) continue;
+                        newHistory.Add(city0.Id);
+                    }
+                }
+
+                // The old file is removed before the new history is written to the same path.
+                File.Delete(path);
+                newHistory.Save(path);
+            }
+            catch (Exception e)
+            {
+                Alerts.Debug($"Can not convert history file: {e.Message}");
+            }
+        }
+    }
+}
