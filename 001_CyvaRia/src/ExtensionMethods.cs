@@ -311,7 +311,7 @@ namespace CyvaRia
       }
     }
 
-    public static bool IsValidFilename(string f)
+    public static bool IsValidFilename(this string f)
     {
       if (string.IsNullOrEmpty(f) || f.Length > MaxFilenameLength) {
         return false;
@@ -325,7 +325,7 @@ namespace CyvaRia
     }
 
     // https://docs.microsoft.com/en-us/windows/desktop/FileIO/naming-a-file
-    public static bool IsValidPath(string p)
+    public static bool IsValidPath(this string p)
     {
       if (string.IsNullOrEmpty(p)) {
         return false;
