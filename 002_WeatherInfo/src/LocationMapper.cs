@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using CyvaRia;
 
 namespace WeatherInfo
 {
@@ -15,8 +16,8 @@ namespace WeatherInfo
         /// </summary>
         public WeatherStation TryMap(string country, string city, double? latitude, double? longitude)
         {
-            var countryR = country.ReduceText();
-            var cityR = city.ReduceText();
+            var countryR = country?.ReduceText();
+            var cityR = city?.ReduceText();
             IQueryable<City> query = null;
             // When both country and city are empty, query stays null and matching continues with
             // coordinates.

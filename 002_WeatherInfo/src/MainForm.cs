@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Diagnostics;
 using System.Windows.Forms;
@@ -11,7 +12,7 @@ namespace WeatherInfo {
         public MainForm() {
             // Created before InitializeComponent and before any handler can run, since the unit
             // and interval handlers below use it.
-            wwo = new Worldweatheronline(Units.Metric);
+            wwo = new Worldweatheronline(Units.Metric, new ImageCache(Path.Combine(Misc.UserDirectory, Settings.Default.ImageCacheFolder), TimeSpan.FromDays(Settings.Default.ImageCacheKeepDays)) { DefaultImagePath = Path.Combine(Misc.ExeDirectory, "wsymbol_empty.png") });
             InitializeComponent();
             // upgrade settings
             if (Settings.Default.DoUpgrade) {
@@ -28,28 +29,30 @@ namespace WeatherInfo {
             // An empty country means no location has been chosen yet, so one is looked up once and
             // then stored.
             if (string.IsNullOrEmpty(Settings.Default.Country)) {
-                var l = LocationFinder.FindLocation(null);
-                Settings.Default.Country = l.Country;
-                Settings.Default.City = l.City;
+                // Found as MainViewModel.Initialize finds it: the lookup's names and coordinates are
+                // mapped to a city of the database.
+                using (var l = new LocationFinder(Settings.Default.GeoMapUrl))
+                using (var mapper = new LocationMapper()) {
+                    var ws = System.Threading.Tasks.Task.Run(l.TryFindLocation).Result ? mapper.TryMap(l.Country, l.City, l.Latitude, l.Longitude) : mapper.FallBackStation;
+                    Settings.Default.Country = ws.Country;
+                    Settings.Default.City = ws.City;
+                }
             }
             wwo.CurrentWeatherStation.City = Settings.Default.City;
             wwo.CurrentWeatherStation.Country = Settings.Default.Country;
-            var s = (from x in Program.Geonames.cities
-                     where x.country.name==Settings.Default.Country&&
-                           x.name==Settings.Default.City
+            var s = (from x in Program.Geonames.Cities
+                     where x.Country.Name==Settings.Default.Country&&
+                           x.Name==Settings.Default.City
                            select x).SingleOrDefault();
             // With no geonames match, the description falls back to the bare country and city, and
             // latitude and longitude stay unset.
             if (s!=null) {
-                wwo.CurrentWeatherStation.Latitude = s.latitude;
-                wwo.CurrentWeatherStation.Longitude = s.longitude;
-                wwo.CurrentWeatherStation.Elevation = s.elevation??0;
+                wwo.CurrentWeatherStation.Latitude = s.Latitude;
+                wwo.CurrentWeatherStation.Longitude = s.Longitude;
                 // Here 0 is taken as metric and 1 as imperial, matching the C/F choice in
                 // PaintTray.
                 wwo.CurrentWeatherStation.Unit = (Units)(Settings.Default.UseMetric? 0: 1);
-                wwo.CurrentWeatherStation.Timezone = s.timezone.name;
-                wwo.CurrentWeatherStation.GmtOffset = s.timezone.gmt_offset;
-                Settings.Default.LocationDescr = wwo.CurrentWeatherStation.ToString();
+                Settings.Default.LocationDescr = wwo.CurrentWeatherStation.Description;
             } else
                 Settings.Default.LocationDescr = string.Format("{0} {1}", Settings.Default.Country, Settings.Default.City);
             Settings.Default.Save();
@@ -150,19 +153,15 @@ namespace WeatherInfo {
                 // The last fetched weather belongs to the old city, so NA is shown until the new
                 // fetch completes.
                 PaintTray("NA");
-                var s = (from x in Program.Geonames.cities
-                         where x.country.name==cl.SelectedCountry&&
-                               x.name==cl.SelectedCity
-                         orderby x.population descending
+                var s = (from x in Program.Geonames.Cities
+                         where x.Country.Name==cl.SelectedCountry&&
+                               x.Name==cl.SelectedCity
                          select x).FirstOrDefault();
                 if (s!=null) {
-                    wwo.CurrentWeatherStation.Latitude = s.latitude;
-                    wwo.CurrentWeatherStation.Longitude = s.longitude;
-                    wwo.CurrentWeatherStation.Elevation = s.elevation??0;
+                    wwo.CurrentWeatherStation.Latitude = s.Latitude;
+                    wwo.CurrentWeatherStation.Longitude = s.Longitude;
                     wwo.CurrentWeatherStation.Unit = (Units)(Settings.Default.UseMetric? 0: 1);
-                    wwo.CurrentWeatherStation.Timezone = s.timezone.name;
-                    wwo.CurrentWeatherStation.GmtOffset = s.timezone.gmt_offset;
-                    Settings.Default.LocationDescr = wwo.CurrentWeatherStation.ToString();
+                    Settings.Default.LocationDescr = wwo.CurrentWeatherStation.Description;
                 } else
                     Settings.Default.LocationDescr = string.Format("{0} {1}", cl.SelectedCountry, cl.SelectedCity);
                 Settings.Default.Save();
@@ -180,7 +179,7 @@ namespace WeatherInfo {
             Settings.Default.UseMetric = metricUnits.Checked;
             Settings.Default.Save();
             thermometer.SetUnit(metricUnits.Checked? Units.Metric: Units.Imperial);
-            wwo.Metric = metricUnits.Checked? Units.Metric: Units.Imperial;
+            wwo.Unit = metricUnits.Checked? Units.Metric: Units.Imperial;
             Fill();
         }
 
@@ -287,7 +286,7 @@ namespace WeatherInfo {
         private void backgroundWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e) {
             // Runs on the worker thread. The bool result tells RunWorkerCompleted whether the
             // fetch succeeded.
-            e.Result = wwo.Fetch();
+            e.Result = wwo.FetchAsync().Result;
         }
 
         private void backgroundWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {

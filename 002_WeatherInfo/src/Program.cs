@@ -8,10 +8,10 @@ namespace WeatherInfo
     static class Program
     {
 
-        public const string DatabaseFile = "GeoDbMin.sdf";
+        public const string DatabaseFile = "Locations.db";
 
-        private static GeonamesEntities geonames;
-        public static GeonamesEntities Geonames
+        private static LocationsEntities geonames;
+        public static LocationsEntities Geonames
         {
             get { return geonames; }
         }
@@ -49,7 +49,7 @@ namespace WeatherInfo
             // connection string resolves to another folder.
             AppDomain.CurrentDomain.SetData("DataDirectory", Misc.UserDirectory);
 
-            geonames = new GeonamesEntities();
+            geonames = new LocationsEntities();
 
             Application.Run(new MainForm());
 

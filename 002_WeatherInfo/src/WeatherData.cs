@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.IO;
 
 namespace WeatherInfo
 {
@@ -24,6 +26,21 @@ namespace WeatherInfo
         public DateTime? Sunrise { get; set; }
         public DateTime? Sunset { get; set; }
         public string IconUrl { get; set; }
+
+        /// <summary>
+        /// The record's text and the image at IconUrl, for the Windows Forms bindings.
+        /// </summary>
+        public string Text => ToString();
+        public Image Icon => LoadImage(IconUrl);
+
+        /// <summary>
+        /// Reads the file into memory, so the image cache can overwrite it later. Null when there
+        /// is no file.
+        /// </summary>
+        internal static Image LoadImage(string path)
+        {
+            return File.Exists(path) ? Image.FromStream(new MemoryStream(File.ReadAllBytes(path))) : null;
+        }
 
         /// <summary>
         /// Returns an empty string when the data is not valid.

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 
 namespace WeatherInfo
 {
@@ -24,5 +25,12 @@ namespace WeatherInfo
         public float Precipitation { get; set; }
 
         public string IconUrl { get; set; }
+
+        /// <summary>
+        /// Weather, description, precipitation and wind, and the image at IconUrl, for the
+        /// forecast grid.
+        /// </summary>
+        public string Text => new FormattedWeatherForecastData(this).Description;
+        public Image Icon => WeatherData.LoadImage(IconUrl);
     }
 }

@@ -1,0 +1,6 @@
+namespace WeatherInfo
+{
+    public enum Units { Metric, Imperial }
+
+    public enum WeatherProviders { WorldWeatherOnline, OpenWeatherMap }
+}
