@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [assembly: AssemblyTitle("WeatherInfo")]
@@ -11,3 +12,5 @@ using System.Runtime.InteropServices;
 // Build and revision are the days and two-second steps that Misc.BuildDate turns into a date.
 [assembly: AssemblyVersion("4.0.*")]
 [assembly: AssemblyFileVersion("4.0.0.0")]
+[assembly: InternalsVisibleTo("WeatherInfo.Tests")]
+[assembly: InternalsVisibleTo("WeatherInfo.Wpf.Tests")]
