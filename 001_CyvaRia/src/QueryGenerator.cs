@@ -256,7 +256,7 @@ namespace CyvaRia
                 }
             }
 
-            if (query[query.Length - 1] == '(')
+            if (query.ToString().EndsWith(" set "))
             {
                 throw new ArgumentException("Required parameters missing");
             }
