@@ -74,7 +74,7 @@ namespace CyvaRia
         }
 
         public static string TxtCompanyName { get { return Regex.Replace(FileVersionInfo.GetVersionInfo(Asm.Location).CompanyName, @"[^\w\-_\.]", "", RegexOptions.IgnoreCase); } }
-        public static DateTime BuildDate { get { var ver = AppVersion; return (new DateTime(ver.Build * TimeSpan.TicksPerDay + ver.Revision * TimeSpan.TicksPerSecond * 2)).AddYears(1999); } }
+        public static DateTime BuildDate { get { var ver = AppVersion; return new DateTime(2000, 1, 1).AddDays(ver.Build).AddSeconds(ver.Revision * 2); } }
 
         public static string AppAboutTxt { get { var fvi = FileVersionInfo.GetVersionInfo(Asm.Location); return string.Format("{0} {1} ({2}) - {3}{4}{5}", fvi.ProductName, fvi.ProductVersion, AppVersion, BuildDate.ToShortDateString(), Environment.NewLine, fvi.LegalCopyright); } }
 

@@ -19,11 +19,11 @@ namespace CyvaRia.Tests
             var user = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + $"{Sep}CyvaRiaTestCo.{Sep}CyvaRia.Tests{Sep}";
             var common = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + $"{Sep}CyvaRiaTestCo.{Sep}CyvaRia.Tests{Sep}";
             Assert.Equal((loc, "CyvaRia.Tests", Path.GetDirectoryName(loc) + Sep), (Misc.ExePath, Misc.ExeName, Misc.ExeDirectory));
-            Assert.Equal(("CyvaRia Tests", "CyvaRiaTestCo.", new Version(1, 2, 3, 4)), (Misc.ProductName, Misc.TxtCompanyName, Misc.AppVersion));
+            Assert.Equal(("CyvaRia Tests", "CyvaRiaTestCo.", new Version(1, 2, 60, 4)), (Misc.ProductName, Misc.TxtCompanyName, Misc.AppVersion));
             Assert.Equal(new Guid("0b8f2c3e-5d1a-4e6f-9a7b-1c2d3e4f5a6b"), Misc.AppGuid);
-            Assert.Equal(new DateTime(2000, 1, 4, 0, 0, 8), Misc.BuildDate); // build 3 days, revision 4 * 2 s after 2000-01-01
+            Assert.Equal(new DateTime(2000, 3, 1, 0, 0, 8), Misc.BuildDate); // build 60 days (past 29 February), revision 4 * 2 s after 2000-01-01
             Assert.StartsWith("CyvaRia Tests ", Misc.AppAboutTxt);
-            Assert.EndsWith("(1.2.3.4) - 01/04/2000" + Environment.NewLine + "(c) test", Misc.AppAboutTxt);
+            Assert.EndsWith("(1.2.60.4) - 03/01/2000" + Environment.NewLine + "(c) test", Misc.AppAboutTxt);
             Assert.Equal((user, user + "CyvaRia.Tests.ini"), (Misc.UserDirectory, Misc.GetUserPath("ini")));
             Assert.Equal((common, common + "CyvaRia.Tests.key"), (Misc.CommonDirectory, Misc.GetCommonPath("key")));
             Assert.Equal(Path.ChangeExtension(loc, ".sql"), Misc.GetSysPath("sql"));
@@ -49,7 +49,7 @@ namespace CyvaRia.Tests
         public void Misc_DetectConfPathFindsUserConfigOfThisVersion()
         {
             var company = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Misc.TxtCompanyName);
-            var dir = Path.Combine(company, "CyvaRia.Tests.exe_StrongName_abc", "1.2.3.4");
+            var dir = Path.Combine(company, "CyvaRia.Tests.exe_StrongName_abc", "1.2.60.4");
             var existed = Directory.Exists(company);
             try
             {
