@@ -33,8 +33,8 @@ namespace WeatherInfo
 
         public ChangeLocationViewModel()
         {
-            History<string>.DefaultMaxSize = Properties.Settings.Default.RecentLocationsCount;
             history = History<long>.Load(Path.Combine(Misc.UserDirectory, Properties.Settings.Default.LocationHistoryFile));
+            history.MaxSize = Properties.Settings.Default.RecentLocationsCount;
             // The history has just been loaded, so the clear button must re-check whether there is
             // anything to clear.
             ClearHistoryCommand.RaiseCanExecuteChanged();

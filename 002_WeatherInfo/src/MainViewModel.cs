@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
@@ -43,7 +44,7 @@ namespace WeatherInfo
 			new WeatherData { IconUrl = MissingImageReplacer };
 
 		public ObservableCollection<ObservableKeyVal> CurrentWeatherDataProps =>
-			PropertiesToCollection.Convert(new FormattedWeatherData(CurrentWeatherData), true);
+			new ObservableCollection<ObservableKeyVal>(PropertiesToCollection.Convert(new FormattedWeatherData(CurrentWeatherData), true).Select(x => new ObservableKeyVal { Key = x.Key, Val = x.Value }));
 
 		public ObservableCollection<FormattedWeatherForecastData> WeatherForecast { get; } =
 			new ObservableCollection<FormattedWeatherForecastData>();
