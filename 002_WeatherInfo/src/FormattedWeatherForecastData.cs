@@ -20,7 +20,7 @@ namespace WeatherInfo
         /// (case-sensitive).
         /// </summary>
         public string Description =>
-            $"{forecastData.Weather}{(forecastData.Weather == forecastData.WeatherDescription ? "" : $" ({forecastData.WeatherDescription})")}{Environment.NewLine}Precipitation: {forecastData.Precipitation}mm{Environment.NewLine}Wind: {forecastData.WindSpeed}{(forecastData.Unit == Units.Metric ? "km/h" : "mph")} {forecastData.WindDirection}";
+            $"{forecastData.Weather}{(forecastData.Weather == forecastData.WeatherDescription ? "" : $" ({forecastData.WeatherDescription})")}{Environment.NewLine}Precipitation: {forecastData.Precipitation}{(forecastData.Unit == Units.Metric ? "mm" : "in")}{Environment.NewLine}Wind: {forecastData.WindSpeed}{(forecastData.Unit == Units.Metric ? "km/h" : "mph")} {forecastData.WindDirection}";
 
         /// <summary>
         /// N0 rounds to whole degrees, e.g. 21.6 gives "22°C".
