@@ -10,6 +10,7 @@ using System.Linq;
 using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using System.Xml.Serialization;
 using Regex = System.Text.RegularExpressions.Regex;
 
@@ -151,8 +152,12 @@ namespace CyvaRia
       XmlSerializer ser            = new XmlSerializer(t);
       using StringWriter sw = new StringWriter();
       
-      ser.Serialize(sw, o);
-      return sw.ToString();
+      // One line for each value, as RestoreSettings reads it: no indenting, and the line breaks of
+      // a value are written as character references.
+      using (XmlWriter xw = XmlWriter.Create(sw, new XmlWriterSettings { NewLineHandling = NewLineHandling.Entitize })) {
+        ser.Serialize(xw, o);
+      }
+      return sw.ToString().Replace("\n", "&#xA;");
     }
 
     private static object XmlToObj(string xml, Type t)

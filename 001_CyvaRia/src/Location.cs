@@ -74,9 +74,10 @@ namespace CyvaRia
       }
 
       double theta                     = Longitude - g.Longitude;
-      double dist   = rad2deg(Math.Acos(Math.Sin(deg2rad(Latitude)) * Math.Sin(deg2rad(g.Latitude)) +
+      // Rounding can take the cosine of a zero distance just above 1, where Acos gives NaN.
+      double dist   = rad2deg(Math.Acos(Math.Min(1.0, Math.Sin(deg2rad(Latitude)) * Math.Sin(deg2rad(g.Latitude)) +
                                       Math.Cos(deg2rad(Latitude))  * Math.Cos(deg2rad(g.Latitude)) *
-                                      Math.Cos(deg2rad(theta))
+                                      Math.Cos(deg2rad(theta)))
                               )) * 60 * 1.1515 * 1609.344;
       return dist;
     }

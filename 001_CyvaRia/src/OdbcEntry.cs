@@ -103,7 +103,7 @@ namespace CyvaRia
         {
             try
             {
-                RegistryKey entryKey = Registry.CurrentUser.CreateSubKey (odbcRegKey + dsn);
+                using RegistryKey entryKey = Registry.CurrentUser.CreateSubKey (odbcRegKey + dsn);
                 if (entryKey == null)
                 {
                     throw new InvalidOperationException ("Failed to create registry key " + dsn);

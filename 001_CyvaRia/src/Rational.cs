@@ -20,8 +20,8 @@ namespace CyvaRia
         /// </summary>
         public int D { get { return d; } }
 
-        private static readonly Regex rationalRegex = new Regex(@"^\s*(\d+)\s*\/\s*(\d+)\s*$");
-        private static readonly Regex doubleRegex = new Regex(@"^\s*([\d\.]+)\s*$");
+        private static readonly Regex rationalRegex = new Regex(@"^\s*(-?\d+)\s*\/\s*(\d+)\s*$");
+        private static readonly Regex doubleRegex = new Regex(@"^\s*(-?[\d\.]+)\s*$");
 
         /// <summary>
         /// Constructs a Rational based on 2 numbers.
@@ -66,6 +66,9 @@ namespace CyvaRia
         /// <param name="dec">How many deciamls we want to take into account at the division.</param>
         public Rational(double dbl, int dec = 6)
         {
+            // Fewer decimals are taken where the scaled value would not fit in an int.
+            while (dec > 0 && Math.Abs(dbl) * Math.Pow(10, dec) > int.MaxValue)
+                dec--;
             d = (int)Math.Pow(10, dec);
             n = (int)Math.Round(dbl * d, 0);
 
@@ -93,7 +96,7 @@ namespace CyvaRia
             else
             {
                 m = doubleRegex.Match(s);
-                if (m.Success && double.TryParse(m.Groups[1].Value, out double dbl))
+                if (m.Success && double.TryParse(m.Groups[1].Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double dbl))
                 {
                     return new Rational(dbl);
                 }

@@ -8,8 +8,7 @@ namespace CyvaRia
     /// <summary>
     /// Class for easy extraction of patterns from strings.
     /// It is an enumerable class, so forech loops can be used directly on the object.
-    /// The pattern used as parameter, will be wrapped in one more layer of parentheisis
-    /// for in order to catch the entire pattern.
+    /// The groups of the pattern are captured; a pattern without groups captures each entire match.
     /// </summary>
     public class RegexCaptures : IEnumerable<string>
     {
@@ -86,7 +85,7 @@ namespace CyvaRia
                 // code semi portable to Java ... :-D
                 while (m.Success)
                 {
-                    for (int i = 1; i < m.Groups.Count; i++)
+                    for (int i = m.Groups.Count > 1 ? 1 : 0; i < m.Groups.Count; i++)
                     {
                         foreach (Capture capt in m.Groups[i].Captures)
                         {
@@ -134,7 +133,7 @@ namespace CyvaRia
         /// <returns>The enumerator.</returns>
         public IEnumerator<string> GetEnumerator()
         {
-            return captures.GetEnumerator();
+            return (captures ?? new List<string>()).GetEnumerator();
         }
 
         /// <summary>
@@ -143,7 +142,7 @@ namespace CyvaRia
         /// <returns>The enumerator.</returns>
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return captures.GetEnumerator();
+            return (captures ?? new List<string>()).GetEnumerator();
         }
 
         private List<string> captures;

@@ -44,7 +44,7 @@ namespace CyvaRia {
         }
 
         protected T Convert<T>(object value, T defaultVal) {
-            if(value == null) {
+            if(value == null || value is DBNull) {
                 return defaultVal;
             }
 
@@ -193,7 +193,7 @@ namespace CyvaRia {
                     }
 
                     var key = rd.GetValue(0);
-                    if(key != null) {
+                    if(key != null && !(key is DBNull)) {
                         var val = rd.GetValue(1);
                         ret.Add(ConvertToString(key), ConvertToString(val));
                     }
@@ -213,7 +213,7 @@ namespace CyvaRia {
                     }
 
                     var key = rd.GetValue(0);
-                    if(key != null) {
+                    if(key != null && !(key is DBNull)) {
                         var val = rd.GetValue(1);
                         ret.Add(ConvertToString(key), Convert(val, defaultForNull));
                     }

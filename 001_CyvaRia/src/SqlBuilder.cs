@@ -26,7 +26,8 @@ namespace CyvaRia {
 				}
 			}
 			this.query=query;
-			for(var i=0;i<map.Count;i++) this.query=System.Text.RegularExpressions.Regex.Replace(this.query, "(?!{)"+map[i]+"(?=})", i.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			// All placeholders are renumbered in one pass, so no name matches inside another placeholder or an index given before.
+			this.query=System.Text.RegularExpressions.Regex.Replace(this.query, "(?<={)[\\w\\-]+(?=})", m => map.IndexOf(m.Value).ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public string ToString(Dictionary<string, string> subst, string filter="") {
@@ -40,7 +41,7 @@ namespace CyvaRia {
 			ret.AppendFormat(query, arr.ToArray());
 
 			// Do not add the filter to insert queries
-			if(!string.IsNullOrEmpty(filter)&&!query.StartsWith("insert ")) {
+			if(!string.IsNullOrEmpty(filter)&&!query.TrimStart().StartsWith("insert ", StringComparison.OrdinalIgnoreCase)) {
 				if(ret.ToString().IndexOf(" where ", StringComparison.InvariantCultureIgnoreCase)>0) ret.Append(" and "); else ret.Append(" where ");
 				ret.Append(filter);
 			}
@@ -58,7 +59,7 @@ namespace CyvaRia {
 			ret.AppendFormat(query, arr.ToArray());
 
 			// Do not add the filter to insert queries
-			if(filter!=null&&filter.Count>0&&!query.StartsWith("insert ")) {
+			if(filter!=null&&filter.Count>0&&!query.TrimStart().StartsWith("insert ", StringComparison.OrdinalIgnoreCase)) {
 				if(ret.ToString().IndexOf(" where ", StringComparison.InvariantCultureIgnoreCase)>0) ret.Append(" and "); else ret.Append(" where ");
 				foreach(var kv in filter) ret.AppendFormat("{0}='{1}' and ", kv.Key, kv.Value.Replace("'", SqlBuilder.Quote));
 				ret.Remove(ret.Length-4, 4); // Remove trailing 'and'

@@ -79,6 +79,8 @@ namespace CyvaRia.Tests
             Assert.Equal(new[] { "select * from users where name='O''Brien'", "select count(*) from users" }, b.GetQueries("users", H("name", "O'Brien")));
             Assert.Equal("select * from users where name='x'", b["users", "name", "x"]);
             Assert.Equal("", b.GetQuery("plain", 5));
+            Assert.Equal("select * from t where id=1 and owner=2", new Query("select * from t where id={id} and owner={userid}").ToString(H("id", "1", "userid", "2")));
+            Assert.Equal("select b, a", new Query("select {1}, {0}").ToString(H("0", "a", "1", "b")));
         }
 
         [Fact]
@@ -91,6 +93,7 @@ namespace CyvaRia.Tests
             Assert.Equal("insert into users (name) values ('x')", b.GetQuery("add", H("name", "x"), f));
             Assert.Equal("select * from t where a=1 and b=2", new Query("select * from t where a={a}").ToString(H("a", "1"), "b=2"));
             Assert.Equal("select 1 where b=2", new Query("select 1").ToString(null, "b=2"));
+            Assert.Equal(new[] { "select 1 where age='3' ", " INSERT into t (a) values (1)" }, new QuerySet("select 1; INSERT into t (a) values (1)").GetQueries(null, f));
         }
 
         [Fact]
@@ -137,6 +140,7 @@ namespace CyvaRia.Tests
             Assert.Equal("b", db.GetElement<string>("select name from t where id=2"));
             Assert.Equal(3, db.GetElement("select count(*) from t", 0)); // long converted to int
             Assert.Equal(-1, db.GetElement("select id from t where id=99", -1));
+            Assert.Equal(-1, db.GetElement("select score from t where id=2", -1));
             Assert.Equal("select name from t where id=@id" + Environment.NewLine + ObjectDumper.Dump(P("@id", 1)), log[0]);
             db.TryTypeConversion = false;
             Assert.Throws<InvalidCastException>(() => db.GetElement("select count(*) from t", 0));
@@ -155,6 +159,9 @@ namespace CyvaRia.Tests
             Assert.Equal(new Dictionary<string, string> { ["a"] = "1", ["b"] = "2", ["c"] = "3" }, db.GetKeyVal("select name, id from t"));
             Assert.Equal(new Dictionary<string, long> { ["a"] = 10, ["c"] = 30 }, db.GetKeyVal("select name, score from t where score is not null", 0L));
             Assert.Throws<ArgumentException>(() => db.GetKeyVal("select * from t"));
+            const string nullKeys = "select score, name from t union all select null, 'd'";
+            Assert.Equal(new Dictionary<string, string> { ["10"] = "a", ["30"] = "c" }, db.GetKeyVal(nullKeys));
+            Assert.Equal(new Dictionary<string, string> { ["10"] = "a", ["30"] = "c" }, db.GetKeyVal(nullKeys, ""));
         }
 
         [Fact]

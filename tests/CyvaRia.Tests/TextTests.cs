@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -76,12 +77,12 @@ namespace CyvaRia.Tests
         public void SettingsBackupAndRestoreRoundTrip()
         {
             var f = Path.Combine(Dir, "settings.bak");
-            var s = new TestSettings { Name = "Anna", Count = 7 };
+            var s = new TestSettings { Name = "Anna\r\n\n  Karenina", Count = 7 };
             Assert.True(s.BackupSettings(f));
             Assert.False(s.BackupSettings(f, false));
             var r = new TestSettings { Name = "x", Count = 0 };
             Assert.True(r.RestoreSettings(f, false));
-            Assert.Equal(("Anna", 7), (r.Name, r.Count));
+            Assert.Equal(("Anna\r\n\n  Karenina", 7), (r.Name, r.Count));
             Assert.False(r.RestoreSettings(Path.Combine(Dir, "missing"), false));
         }
 
@@ -95,6 +96,7 @@ namespace CyvaRia.Tests
             Assert.Throws<IndexOutOfRangeException>(() => rc[4]);
             Assert.Null(rc.Match("nothing"));
             Assert.False(rc.IsMatched);
+            Assert.Empty(rc);
             Assert.Throws<CyvaRiaException>(() => rc.NrOfCaptures);
             Assert.Throws<CyvaRiaException>(() => rc[0]);
         }
@@ -106,11 +108,15 @@ namespace CyvaRia.Tests
             Assert.Empty(RegexCaptures.Extract(@"<(\w)>", "none"));
             Assert.Equal("B", RegexCaptures.ExtractOne(@"id:(b)", "ID:B", RegexCaptures.IgnoreCase));
             Assert.Equal("", RegexCaptures.ExtractOne(@"id:(b)", "ID:B"));
+            Assert.Equal("42", RegexCaptures.ExtractOne(@"\d+", "temp 42"));
         }
 
         [Theory]
         [InlineData(" 6 / 8 ", "3/4")]
         [InlineData("0.75", "3/4")]
+        [InlineData("-6/8", "-3/4")]
+        [InlineData("-0.75", "-3/4")]
+        [InlineData("5000", "5000/1")]
         [InlineData("", "0/1")]
         [InlineData("abc", "0/1")]
         public void RationalFromStringReduces(string s, string expected) => Assert.Equal(expected, Rational.FromString(s).ToString());
@@ -127,6 +133,9 @@ namespace CyvaRia.Tests
             Assert.Equal(0.333, new Rational(1, 3).ToDouble(3));
             Assert.Equal(0.0, new Rational(1, 0).ToDouble());
             Assert.Equal(0.25, Rational.AdaptativeParse("2/8"));
+            Assert.Equal(-0.25, Rational.AdaptativeParse(Rational.AdaptativeFormat(-0.25)));
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal("3/4", Rational.FromString("0.75").ToString());
             Assert.Equal(6, Rational.GCD(12, 18));
             Assert.Equal("3:4", new Rational(6u, 8u).ToString(":"));
         }
@@ -197,6 +206,8 @@ namespace CyvaRia.Tests
             var london = new Location { Latitude = 51.5074, Longitude = -0.1278 };
             Assert.InRange(paris.DistanceTo(london), 343000, 344500);
             Assert.Equal(double.PositiveInfinity, paris.DistanceTo(null));
+            var south = new Location { Latitude = -12, Longitude = -77 };
+            Assert.Equal(0, south.DistanceTo(south.Clone()));
         }
 
         [Fact]
