@@ -153,13 +153,13 @@ namespace WeatherInfo
             set
             {
                 actualWeatherStation = value;
-                // The value must be non-null. Setting the country fills AvailableCities, which the
-                // window then searches for the current city.
-                SelectedCountry = actualWeatherStation.Country;
+                // Setting the country fills AvailableCities, which the window then searches for the
+                // current city. With no station no country is selected and nothing is recorded.
+                SelectedCountry = actualWeatherStation?.Country;
 
                 // A station already in history leaves the history file and the recent list
                 // untouched.
-                if (history.Contains(actualWeatherStation.Id)) return;
+                if (actualWeatherStation == null || history.Contains(actualWeatherStation.Id)) return;
 
                 history.Add(actualWeatherStation.Id);
                 history.Save();
@@ -177,7 +177,7 @@ namespace WeatherInfo
 
         /// <summary>
         /// Returns false and changes nothing for a null id, or an unknown id after an error alert.
-        /// Unit is copied from ActualWeatherStation, so that must be set first.
+        /// Unit is copied from ActualWeatherStation, or metric when there is none.
         /// </summary>
         private bool Load(long? id)
         {
@@ -196,7 +196,7 @@ namespace WeatherInfo
                 Country = city.Country.Name,
                 Latitude = city.Latitude,
                 Longitude = city.Longitude,
-                Unit = ActualWeatherStation.Unit,
+                Unit = ActualWeatherStation?.Unit ?? Units.Metric,
             };
 
             // The choice is written to the history file now, before the dialog closes.

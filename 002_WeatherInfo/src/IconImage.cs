@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 
 namespace WeatherInfo
 {
@@ -140,6 +142,19 @@ namespace WeatherInfo
         }
 
         /// <summary>
+        /// Destroys a handle from GetHicon, which the icon made from it does not own. Only Windows
+        /// has user32; mono keeps such icons itself.
+        /// </summary>
+        internal static void DestroyHandle(IntPtr handle)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DestroyIcon(handle);
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr handle);
+
+        /// <summary>
         /// Disposal failures are swallowed, and the field is always cleared so the next read of Ico
         /// builds a fresh icon.
         /// </summary>
@@ -147,6 +162,8 @@ namespace WeatherInfo
         {
             try
             {
+                if (_ico != null)
+                    DestroyHandle(_ico.Handle);
                 _ico?.Dispose();
             }
             catch

@@ -73,9 +73,10 @@ namespace WeatherInfo
             if (string.IsNullOrEmpty(url))
                 return DefaultImagePath;
 
-            // WaitOne blocks the calling thread instead of awaiting. Release sits in finally so a
+            // WaitOne runs on a pool thread and is awaited, so a second call on the UI thread cannot
+            // block the thread that the first call needs to finish. Release sits in finally so a
             // failed download cannot leave the semaphore held.
-            semaphore.WaitOne();
+            await Task.Run(() => semaphore.WaitOne());
             try
             {
                 var ii = new ImageInfo(url);
@@ -179,12 +180,13 @@ namespace WeatherInfo
                     throw new ArgumentException($"Url {url} must be valid");
                 Url = new Uri(url);
                 Filename = null;
-                // The last URL segment, lowercased, becomes the filename when it is valid.
-                // Otherwise a name is built from ticks and a random number, which has no extension
-                // and differs on every call.
+                // The host and path, lowercased and with '_' for '/', become the filename when it
+                // is valid, so files of one name in other folders stay apart. Otherwise a name is
+                // built from ticks and a random number, which has no extension and differs on
+                // every call.
                 if (Url.Segments.Length >= 1)
                 {
-                    var name = Url.Segments[Url.Segments.Length - 1].ToLowerInvariant();
+                    var name = (Url.Host + Url.AbsolutePath).Replace('/', '_').ToLowerInvariant();
                     if (name.IsValidFilename())
                         Filename = name;
                 }

@@ -73,4 +73,5 @@ INSERT INTO Cities (Id, CountryId, Name, ReducedName, Latitude, Longitude) VALUE
 INSERT INTO Cities (Id, CountryId, Name, ReducedName, Latitude, Longitude) VALUES (45, 9, 'Chicago', 'chicago', 41.8781, -87.6298);
 INSERT INTO Cities (Id, CountryId, Name, ReducedName, Latitude, Longitude) VALUES (46, 9, 'Paris', 'paris', 33.6609, -95.5555);
 INSERT INTO Cities (Id, CountryId, Name, ReducedName, Latitude, Longitude) VALUES (47, 9, 'Portland', 'portland', 45.5152, -122.6784);
+INSERT INTO Cities (Id, CountryId, Name, ReducedName, Latitude, Longitude) VALUES (48, 9, 'Portland', 'portland', 43.6591, -70.2568);
 COMMIT;

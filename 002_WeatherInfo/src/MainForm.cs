@@ -43,7 +43,7 @@ namespace WeatherInfo {
             var s = (from x in Program.Geonames.Cities
                      where x.Country.Name==Settings.Default.Country&&
                            x.Name==Settings.Default.City
-                           select x).SingleOrDefault();
+                           select x).FirstOrDefault();
             // With no geonames match, the description falls back to the bare country and city, and
             // latitude and longitude stay unset.
             if (s!=null) {
@@ -89,6 +89,9 @@ namespace WeatherInfo {
         }
 
         private void Fill() {
+            // A timer tick or tray update during a fetch waits for that fetch instead of starting
+            // another.
+            if (backgroundWorker.IsBusy) return;
             // Location and unit controls stay disabled until RunWorkerCompleted, so the station
             // cannot change during a fetch.
             setLocation.Enabled = updateButton.Enabled = metricUnits.Enabled = imperialUnits.Enabled = false;
@@ -108,10 +111,10 @@ namespace WeatherInfo {
                 g.FillRectangle(br, 0, 0, 16, 16);
                 br.Dispose();
             }
-            string s;
+            string s, tip;
             if (!string.IsNullOrEmpty(forceIcoTxt)) {
                 s = forceIcoTxt;
-                notifyIcon.Text = string.Format("{0}: {1} - WeatherInfo", wwo.CurrentWeatherStation.City, s);
+                tip = string.Format("{0}: {1} - WeatherInfo", wwo.CurrentWeatherStation.City, s);
             } else if (wwo.LastFetchedWeather.IsValid) {
                 // The temperature is rounded to a whole number, and the invariant culture keeps
                 // the sign and digits the same in every locale.
@@ -120,18 +123,26 @@ namespace WeatherInfo {
                 // The icon shows the degree sign only when that option is on. The tooltip always
                 // shows it together with C or F.
                 s = string.Format("{0}{1}", u, Settings.Default.UseDegreeSymbolInTray? "°": "");
-                notifyIcon.Text = string.Format("{0}: {1}{2}{3} - WeatherInfo", wwo.CurrentWeatherStation.City, u, "°", (int)wwo.LastFetchedWeather.Unit==0? "C": "F");
+                tip = string.Format("{0}: {1}{2}{3} - WeatherInfo", wwo.CurrentWeatherStation.City, u, "°", (int)wwo.LastFetchedWeather.Unit==0? "C": "F");
             } else {
                 s = "NA";
-                notifyIcon.Text = string.Format("{0}: - WeatherInfo", wwo.CurrentWeatherStation.City);
+                tip = string.Format("{0}: - WeatherInfo", wwo.CurrentWeatherStation.City);
             }
+            // The tray refuses a tooltip of more than 63 characters.
+            notifyIcon.Text = tip.Length>63? tip.Substring(0, 63): tip;
             var sz = g.MeasureString(s, Settings.Default.Font);
             var f = new SolidBrush(Settings.Default.Color);
             // Centres the text on the 16x16 bitmap, 1 px below the middle. For example, a 12 px
             // wide string starts at x = 8 - 6 = 2.
             g.DrawString(s, Settings.Default.Font, f, 8-sz.Width/2, 9-sz.Height/2);
             var h = b.GetHicon();
+            // The icon does not own the handle from GetHicon, so the previous icon's handle is
+            // destroyed once the new icon is shown.
+            var old = notifyIcon.Icon;
             notifyIcon.Icon = Icon.FromHandle(h);
+            if (trayIconHandle!=IntPtr.Zero) IconImage.DestroyHandle(trayIconHandle);
+            trayIconHandle = h;
+            old.Dispose();
             f.Dispose();
             g.Dispose();
             b.Dispose();
@@ -326,6 +337,7 @@ namespace WeatherInfo {
         }
 
         private DateTime lastCheck;
+        private IntPtr trayIconHandle;
         private readonly Log log;
 
         private void enableLog_CheckedChanged(object sender, EventArgs e) {

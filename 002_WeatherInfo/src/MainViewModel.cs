@@ -322,7 +322,7 @@ namespace WeatherInfo
 
 				var station = res.Result as WeatherStation;
 				// A null result or the same station changes nothing and causes no refetch.
-				if (station != null && !CurrentStation.IsSameStation(station))
+				if (station != null && CurrentStation?.IsSameStation(station) != true)
 				{
 					// The station is set on the provider and saved before Update runs, so the
 					// fetch and the next start both use the new location.

@@ -34,7 +34,7 @@ namespace WeatherInfo
 			menuUpdate.Click += ContextMenu_Update_Click;
 			contextMenu.MenuItems.Add(menuUpdate);
 
-			var break1 = new WinForms.MenuItem { BarBreak = true };
+			var break1 = new WinForms.MenuItem { Text = "-" };
 			contextMenu.MenuItems.Add(break1);
 
 			var menuExit = new WinForms.MenuItem { Text = "Exit" };
@@ -110,7 +110,9 @@ namespace WeatherInfo
 			}
 
 			notifyIcon.Icon = iconImage.Ico;
-			notifyIcon.Text = $@"WeatherInfo - {ViewModel.CurrentStation.GeoName}: {iconImage.Text}";
+			var tip = $@"WeatherInfo - {ViewModel.CurrentStation.GeoName}: {iconImage.Text}";
+			// The tray refuses a tooltip of more than 63 characters.
+			notifyIcon.Text = tip.Length > 63 ? tip.Substring(0, 63) : tip;
 		}
 
 		private void Exit()

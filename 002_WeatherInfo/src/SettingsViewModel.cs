@@ -13,6 +13,7 @@ namespace WeatherInfo
         public bool IconSettingsChanged { get; set; }
 
         private bool settingsChanged = false;
+        private readonly System.Configuration.SettingChangingEventHandler settingChanging;
 
         public bool SettingsChanged
         {
@@ -28,7 +29,7 @@ namespace WeatherInfo
         {
             // Every change marks the settings dirty. Transparency and degree-sign changes also
             // flag the tray icon for a redraw.
-            Properties.Settings.Default.SettingChanging +=
+            Properties.Settings.Default.SettingChanging += settingChanging =
                 (sender, args) =>
                 {
                     if (string.Equals(args.SettingName, nameof(Properties.Settings.Default.TrayIsTransparent), System.StringComparison.Ordinal) ||
@@ -49,6 +50,14 @@ namespace WeatherInfo
                 AutoStartRequested = false;
                 Alerts.Debug(e);
             }
+        }
+
+        /// <summary>
+        /// Leaves the settings' event, so that a closed window is not kept alive by it.
+        /// </summary>
+        public void Cleanup()
+        {
+            Properties.Settings.Default.SettingChanging -= settingChanging;
         }
 
         public bool UseMetric

@@ -109,6 +109,11 @@ namespace WeatherInfo
             Close();
         }
 
+        private void SettingsWindow_OnClosed(object sender, System.EventArgs e)
+        {
+            ViewModel.Cleanup();
+        }
+
         private void Cancel_OnClick(object sender, System.Windows.RoutedEventArgs e)
         {
             // Reload discards every unsaved edit that bindings and dialogs wrote to

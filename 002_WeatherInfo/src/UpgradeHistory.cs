@@ -45,9 +45,11 @@ namespace WeatherInfo
                     }
                 }
 
-                // The old file is removed before the new history is written to the same path.
+                // The new history is written beside the old file, which it replaces only once the
+                // write succeeded.
+                if (!newHistory.Save(path + ".new")) return;
                 File.Delete(path);
-                newHistory.Save(path);
+                File.Move(path + ".new", path);
             }
             catch (Exception e)
             {

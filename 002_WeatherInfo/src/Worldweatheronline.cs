@@ -90,8 +90,9 @@ namespace WeatherInfo
         private static object Str2F(string s)
         {
             float v; // variable where we store parsed result
-            // Empty or unparsable text gives 0, since TryParse leaves v at 0 on failure.
-            float.TryParse(s, out v);
+            // Empty or unparsable text gives 0, since TryParse leaves v at 0 on failure. The feed
+            // writes decimals with a dot, whatever the user's culture.
+            float.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out v);
             return v;
         }
 
@@ -103,7 +104,7 @@ namespace WeatherInfo
             var m = re.Match(s);
             if (!m.Success) return 0.0F;
             float v;
-            float.TryParse(m.Groups[1].Value, out v);
+            float.TryParse(m.Groups[1].Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out v);
             return v;
         }
 
@@ -132,7 +133,10 @@ namespace WeatherInfo
             // fail, v stays DateTime.MinValue.
             if (!DateTime.TryParse(s, out v))
                 DateTime.TryParseExact(s, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out v);
-            DateTime.SpecifyKind(v, DateTimeKind.Utc);
+            // A date alone is a calendar day and stays as it is; a time of day is UTC and is
+            // turned into local time.
+            if (!s.Contains(":")) return v;
+            v = DateTime.SpecifyKind(v, DateTimeKind.Utc);
             return v.ToLocalTime();
         }
 

@@ -54,6 +54,7 @@ namespace WeatherInfo.Tests
                 catch (Exception x) { err = x; }
             });
             t.SetApartmentState(ApartmentState.STA);
+            t.IsBackground = true;
             t.Start();
             if (!t.Join(TimeSpan.FromSeconds(120))) throw new TimeoutException("The UI thread did not finish");
             if (err != null) ExceptionDispatchInfo.Capture(err).Throw();
@@ -84,15 +85,15 @@ namespace WeatherInfo.Tests
         private static WeatherData Fetched(MainForm f) => Ctl<WeatherProviderBase>(f, "wwo").LastFetchedWeather;
 
         /// <summary>
-        /// Settings for Timisoara in metric, then the form is created and shown, its first fetch
-        /// waited for, and the scenario run.
+        /// Settings for Timisoara (or the city given) in metric, then the form is created and
+        /// shown, its first fetch waited for, and the scenario run.
         /// </summary>
-        private void WithForm(Action<MainForm> scenario)
+        private void WithForm(Action<MainForm> scenario, string country = "Romania", string city = "Timisoara")
         {
             JoinProgram();
             var s = Settings.Default;
-            s.Country = "Romania";
-            s.City = "Timisoara";
+            s.Country = country;
+            s.City = city;
             s.UseMetric = true;
             s.EnableLog = false;
             s.LogFile = "";
@@ -156,6 +157,47 @@ namespace WeatherInfo.Tests
                 }
                 Assert.Empty(alerts);
             });
+        }
+
+        [DbFact]
+        public void UpdateWhileAFetchRunsWaitsForIt()
+        {
+            WithForm(f =>
+            {
+                var update = Ctl<ToolStripMenuItem>(f, "updateToolStripMenuItem");
+                update.PerformClick();
+                update.PerformClick();
+                Pump(() => Idle(f), "the fetch");
+                Assert.True(Fetched(f).IsValid);
+            });
+        }
+
+        [DbFact]
+        public void SavedCityWhoseNameTheCountryHasTwiceStarts()
+        {
+            WithForm(f => Assert.Equal("WeatherInfo - United States, Portland", f.Text), "United States", "Portland");
+        }
+
+        [DbFact]
+        public void LongCityNameIsCutInTheTrayTooltip()
+        {
+            const string city = "Llanfairpwllgwyngyllgogerychwyrndrobwllllantysiliogogogoch";
+            WithForm(f => Assert.StartsWith(city + ": ", Ctl<NotifyIcon>(f, "notifyIcon").Text), "United Kingdom", city);
+        }
+
+        [Fact]
+        public void ImageCacheDownloadsStartedTogetherOnTheUiThreadBothFinish()
+        {
+            var dir = Misc.CreateTempDir();
+            OnUi(() =>
+            {
+                var cache = new ImageCache(dir);
+                var a = cache.GetAsync("http://openweathermap.org/img/w/01d.png");
+                var b = cache.GetAsync("http://openweathermap.org/img/w/02d.png");
+                Pump(() => a.IsCompleted && b.IsCompleted, "both downloads");
+                Assert.True(File.Exists(a.Result) && File.Exists(b.Result));
+            });
+            Directory.Delete(dir, true);
         }
 
         [DbFact]

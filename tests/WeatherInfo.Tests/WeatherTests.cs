@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using CyvaRia;
 using Xunit;
@@ -52,6 +53,32 @@ namespace WeatherInfo.Tests
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
             try { return await f(); }
             finally { WebRequest.DefaultWebProxy = saved; }
+        }
+
+        /// <summary>Runs f while the one request it makes is answered with this body.</summary>
+        private static async Task<T> Answering<T>(string body, Func<Task<T>> f)
+        {
+            var saved = WebRequest.DefaultWebProxy;
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint) listener.LocalEndpoint).Port);
+            _ = Task.Run(async () =>
+            {
+                using (var client = await listener.AcceptTcpClientAsync())
+                using (var stream = client.GetStream())
+                {
+                    var reader = new StreamReader(stream);
+                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                    var answer = Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + Encoding.UTF8.GetByteCount(body) + "\r\nConnection: close\r\n\r\n" + body);
+                    stream.Write(answer, 0, answer.Length);
+                }
+            });
+            try { return await f(); }
+            finally
+            {
+                WebRequest.DefaultWebProxy = saved;
+                listener.Stop();
+            }
         }
 
         // The job: fetch the weather of the chosen station.
@@ -127,6 +154,31 @@ namespace WeatherInfo.Tests
             });
         }
 
+        [Fact]
+        public async Task WorldWeatherOnline_DotDecimalsAndCalendarDates_ReadTheSameEverywhere()
+        {
+            const string feed = "<data><current_condition><observation_time>10:00 AM</observation_time><temp_C>21</temp_C>"
+                + "<precipMM>2.5</precipMM></current_condition><weather><date>2026-12-14</date><precipMM>1.5</precipMM></weather></data>";
+            var culture = CultureInfo.CurrentCulture;
+            var tz = Environment.GetEnvironmentVariable("TZ");
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");         // a comma for decimals
+            Environment.SetEnvironmentVariable("TZ", "America/New_York"); // west of UTC
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var p = Provider("WorldWeatherOnline", Units.Metric);
+                Assert.True(await Answering(feed, () => p.FetchAsync()));
+                Assert.Equal(2.5f, p.LastFetchedWeather.Precipitation);
+                Assert.Equal((new DateTime(2026, 12, 14), 1.5f), (p.LastFetchedForecast[0].Date, p.LastFetchedForecast[0].Precipitation));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         [Theory]
         [InlineData("WorldWeatherOnline", "Unable to find any matching weather location")]
         [InlineData("OpenWeatherMap", "wrong latitude")]
@@ -165,11 +217,20 @@ namespace WeatherInfo.Tests
         public async Task ImageCache_DownloadsOnce_IndexReadByTheNextSession()
         {
             var path = await new ImageCache(CacheDir, TimeSpan.FromDays(1)).GetAsync(Icon);
-            Assert.Equal(Path.Combine(CacheDir, "10d.png"), path);
+            Assert.Equal(Path.Combine(CacheDir, "openweathermap.org_img_w_10d.png"), path);
             Assert.True(new FileInfo(path).Length > 0);
             Assert.True(File.Exists(Path.Combine(CacheDir, "CacheContent.dat")));
             // Offline and without DefaultImagePath a download attempt throws: only the index answers.
             Assert.Equal(path, await Offline(() => new ImageCache(CacheDir, TimeSpan.FromDays(1)).GetAsync(Icon)));
+        }
+
+        [Fact]
+        public async Task ImageCache_SameNameInAnotherFolder_KeptApart()
+        {
+            var cache = new ImageCache(CacheDir);
+            var owm = await cache.GetAsync(Icon);
+            Assert.NotEqual(owm, await cache.GetAsync("http://weatherproxy.example/images/10d.png"));
+            using (var image = Image.FromFile(owm)) Assert.Equal(50, image.Width);
         }
 
         [Fact]

@@ -70,6 +70,20 @@ public class ViewModelTests : IClassFixture<ProgramFixture>
     }
 
     [Fact]
+    public void WithoutACurrentStationACityCanStillBeLoaded()
+    {
+        var alerts = fx.Start();
+        var vm = new ChangeLocationViewModel { ActualWeatherStation = null };
+        Assert.Empty(vm.AvailableCities);
+        vm.SelectedCountry = "Romania";
+        vm.SelectedCity = vm.AvailableCities.Single(x => x.Name == "Arad");
+        Assert.True(vm.LoadSelected());
+        Assert.Equal("Arad", vm.SelectedStation.City);
+        Assert.Empty(alerts);
+        vm.Cleanup();
+    }
+
+    [Fact]
     public void HistoryKeepsRecentLocationsCount()
     {
         fx.Start();
