@@ -23,9 +23,7 @@ namespace CyvaRia
 
     public new static History Load(string fpath)
     {
-      object o = LoadObj(fpath, typeof (History));
-
-      History h = (History) o ??
+      History h = (History) LoadObj(fpath, typeof (History)) ??
                   new History(fpath, DefaultMaxSize);
 
       h.path = fpath;
@@ -104,9 +102,7 @@ namespace CyvaRia
 
     public static History<T> Load(string fpath)
     {
-      object o = LoadObj(fpath, typeof (History<T>));
-
-      History<T> h = (History<T>) o ??
+      History<T> h = (History<T>) LoadObj(fpath, typeof (History<T>)) ??
                      new History<T>(fpath, DefaultMaxSize);
 
       h.path = fpath;
@@ -274,9 +270,8 @@ namespace CyvaRia
         HistoryItem hi = items[i];
 
         if (hi.val.Equals(o)) {
-          HistoryItem hii = items[i];
-          hii.Touch();
-          items[i] = hii;
+          hi.Touch();
+          items[i] = hi;
           OnHistoryChanged?.Invoke();
           return true;
         }

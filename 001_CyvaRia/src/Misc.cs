@@ -20,10 +20,10 @@ namespace CyvaRia
         {
             get
             {
-                if ((object)asm == null)
+                if (asm == null)
                     asm = Assembly.GetEntryAssembly();
 
-                if ((object)asm == null)
+                if (asm == null)
                     throw new CyvaRiaException("Can not load the entry assembly");
 
                 return asm;

@@ -75,14 +75,9 @@ namespace CyvaRia {
         }
 
         public T GetElement<T>(string query, Dictionary<string, object> parameters = null) where T : class {
-            T ret;
             using(var cmd = CreateCommand(query, parameters)) {
-                var value = cmd.ExecuteScalar();
-                ret = null;
-                ret = Convert(value, ret);
+                return Convert<T>(cmd.ExecuteScalar(), null);
             }
-
-            return ret;
         }
 
         public T GetElement<T>(string query, T defaultForNull, Dictionary<string, object> parameters = null) {

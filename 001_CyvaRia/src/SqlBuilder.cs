@@ -20,10 +20,7 @@ namespace CyvaRia {
 
 			for(var m=r.Match(query);m.Success;m=m.NextMatch()) {
 				var co=m.Groups[1].Captures;
-				for(var i=0;i<co.Count;i++) {
-					var c=co[i];
-					map.Add(c.Value);
-				}
+				for(var i=0;i<co.Count;i++) map.Add(co[i].Value);
 			}
 			this.query=query;
 			// All placeholders are renumbered in one pass, so no name matches inside another placeholder or an index given before.
