@@ -76,7 +76,7 @@ namespace WeatherInfo
                 {
                     var w = locations.Cities.SingleOrDefault(x => x.Id == id);
                     if (w == null) continue;
-                    result.Add((WeatherStation) w);
+                    result.Add(w);
                 }
                 return result;
             }

@@ -60,7 +60,7 @@ namespace WeatherInfo
         /// </summary>
         public WeatherStation FallBackStation =>
             locations.Cities.FirstOrDefault(x => x.Country.Name == "Romania" && x.Name == "Timisoara") ??
-            (WeatherStation) locations.Cities.FirstOrDefault();
+            locations.Cities.FirstOrDefault();
 
         /// <summary>
         /// Returns the central angle in degrees between two points, from the spherical law of

@@ -49,9 +49,7 @@ namespace WeatherInfo {
             if (s!=null) {
                 wwo.CurrentWeatherStation.Latitude = s.Latitude;
                 wwo.CurrentWeatherStation.Longitude = s.Longitude;
-                // Here 0 is taken as metric and 1 as imperial, matching the C/F choice in
-                // PaintTray.
-                wwo.CurrentWeatherStation.Unit = (Units)(Settings.Default.UseMetric? 0: 1);
+                wwo.CurrentWeatherStation.Unit = Settings.Default.UseMetric? Units.Metric: Units.Imperial;
                 Settings.Default.LocationDescr = wwo.CurrentWeatherStation.Description;
             } else
                 Settings.Default.LocationDescr = string.Format("{0} {1}", Settings.Default.Country, Settings.Default.City);
@@ -123,7 +121,7 @@ namespace WeatherInfo {
                 // The icon shows the degree sign only when that option is on. The tooltip always
                 // shows it together with C or F.
                 s = string.Format("{0}{1}", u, Settings.Default.UseDegreeSymbolInTray? "°": "");
-                tip = string.Format("{0}: {1}{2}{3} - WeatherInfo", wwo.CurrentWeatherStation.City, u, "°", (int)wwo.LastFetchedWeather.Unit==0? "C": "F");
+                tip = string.Format("{0}: {1}{2}{3} - WeatherInfo", wwo.CurrentWeatherStation.City, u, "°", wwo.LastFetchedWeather.Unit==Units.Metric? "C": "F");
             } else {
                 s = "NA";
                 tip = string.Format("{0}: - WeatherInfo", wwo.CurrentWeatherStation.City);
@@ -171,7 +169,7 @@ namespace WeatherInfo {
                 if (s!=null) {
                     wwo.CurrentWeatherStation.Latitude = s.Latitude;
                     wwo.CurrentWeatherStation.Longitude = s.Longitude;
-                    wwo.CurrentWeatherStation.Unit = (Units)(Settings.Default.UseMetric? 0: 1);
+                    wwo.CurrentWeatherStation.Unit = Settings.Default.UseMetric? Units.Metric: Units.Imperial;
                     Settings.Default.LocationDescr = wwo.CurrentWeatherStation.Description;
                 } else
                     Settings.Default.LocationDescr = string.Format("{0} {1}", cl.SelectedCountry, cl.SelectedCity);

@@ -34,8 +34,8 @@ namespace WeatherInfo
 			menuUpdate.Click += ContextMenu_Update_Click;
 			contextMenu.MenuItems.Add(menuUpdate);
 
-			var break1 = new WinForms.MenuItem { Text = "-" };
-			contextMenu.MenuItems.Add(break1);
+			var separator = new WinForms.MenuItem { Text = "-" };
+			contextMenu.MenuItems.Add(separator);
 
 			var menuExit = new WinForms.MenuItem { Text = "Exit" };
 			menuExit.Click += (sender, args) =>

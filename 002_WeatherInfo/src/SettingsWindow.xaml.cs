@@ -19,17 +19,15 @@ namespace WeatherInfo
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
+            try
             {
-                try
-                {
-                    // Opened with the shell's default handler. A failure is reported instead of
-                    // thrown.
-                    Process.Start(e.Uri.AbsoluteUri);
-                }
-                catch (System.Exception ex)
-                {
-                    CyvaRia.Alerts.Error(ex);
-                }
+                // Opened with the shell's default handler. A failure is reported instead of
+                // thrown.
+                Process.Start(e.Uri.AbsoluteUri);
+            }
+            catch (System.Exception ex)
+            {
+                CyvaRia.Alerts.Error(ex);
             }
         }
 

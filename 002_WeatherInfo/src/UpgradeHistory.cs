@@ -34,14 +34,14 @@ namespace WeatherInfo
                     // split or matched are dropped.
                     foreach (var item in history.Items.OrderBy(x => x.date))
                     {
-                        var city = WeatherStation.SplitGeoName(item.val);
-                        if (city == null) continue;
-                        var redCity = city.Item2.ReduceText();
+                        var geoName = WeatherStation.SplitGeoName(item.val);
+                        if (geoName == null) continue;
+                        var redCity = geoName.Item2.ReduceText();
                         // If several cities share a reduced name in one country, the first found
                         // is taken.
-                        var city0 = locations.Cities.FirstOrDefault(x => x.ReducedName == redCity && x.Country.Name == city.Item1);
-                        if (city0 == null) continue;
-                        newHistory.Add(city0.Id);
+                        var city = locations.Cities.FirstOrDefault(x => x.ReducedName == redCity && x.Country.Name == geoName.Item1);
+                        if (city == null) continue;
+                        newHistory.Add(city.Id);
                     }
                 }
 

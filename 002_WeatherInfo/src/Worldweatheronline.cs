@@ -241,7 +241,7 @@ namespace WeatherInfo
 
                 XDocument xmlResp = XDocument.Parse(xmlStr);
 
-                // Step 1: Check for error element
+                // Check for error element
                 var errnode = xmlResp.Descendants("error").FirstOrDefault();
                 // An error element anywhere in the response counts as failure and its msg text is
                 // shown.
@@ -259,7 +259,6 @@ namespace WeatherInfo
                 //
 
                 var currCond = xmlResp.Descendants("current_condition")
-                                    .Select(x => x)
                                     .ToList();
 
                 // Exactly one current_condition block is expected. Anything else throws and ends
