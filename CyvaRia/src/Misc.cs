@@ -84,9 +84,9 @@ namespace CyvaRia
             if (!Directory.Exists(path)) return "";
             var dirs = Directory.GetDirectories(path, ExeName + ".exe_StrongName_*");
             if (dirs.Length != 1) return "";
-            var dir2 = Path.Combine(dirs[0], AppVersion.ToString());
-            if (!Directory.Exists(dir2)) return "";
-            var ret = Path.Combine(dir2, "user.config");
+            var versionDir = Path.Combine(dirs[0], AppVersion.ToString());
+            if (!Directory.Exists(versionDir)) return "";
+            var ret = Path.Combine(versionDir, "user.config");
             return (acceptMissingConfFile || File.Exists(ret)) ? ret : "";
         }
 
